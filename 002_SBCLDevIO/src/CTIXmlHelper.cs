@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using CamTech.CommonLib.General;
 using CamTech.CommonLib.Protocol;
 using CamTech.SessionMain;
+using SBCLDevIO;
 
 public class CTIXmlHelper
 {

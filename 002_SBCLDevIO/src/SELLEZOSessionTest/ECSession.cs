@@ -11,10 +11,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Net.NetworkInformation;
-using LorneLor.SessionMain;
-using LorneLor.CommonLib;
-using LorneLor.CommonLib.Protocol;
-using LorneLor.ECUtilsMain;
+using CamTech.SessionMain;
+using CamTech.CommonLib;
+using CamTech.CommonLib.Protocol;
+using CamTech.ECUtilsMain;
+using SBCLDevIO;
 
 /// <summary>
 /// Interactive test driver for one controller session: each test asks the operator first, then
@@ -1101,7 +1102,6 @@ public class ECSession
     {
         uint i_Err = 0;
         String strPriorityData = "<Data type='ServiceData' rev='1.0'> <Msg id='GetRegisters'/> </Data>";      // raw='false' forces decoding of Enums to text.
-        bReadRegisters = true;
         // Loops with no delay until bReadRegisters is cleared.
         while (bReadRegisters)
         {
@@ -1272,7 +1272,9 @@ public class ECSession
         {
             try
             {
-                // The thread runs until bReadRegisters is cleared after the send loop.
+                // The thread runs until bReadRegisters is cleared after the send loop; it is set
+                // here, before the thread starts, so a send loop that ends first still stops it.
+                bReadRegisters = true;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(GetRegistersThread));
             }
             catch (Exception error)

@@ -1,0 +1,82 @@
+using CamTech.SessionMain;
+using Xunit;
+
+public class CTIXmlHelperTests : Bench
+{
+    const string NewPacket = "<Data type='JobData' rev='2.0'>\n";
+    readonly Session session = new Session();
+    readonly CTIXmlHelper helper;
+
+    public CTIXmlHelperTests() : base("MSN-1 127.0.0.21 127.0.0.22 5121")
+    {
+        helper = new CTIXmlHelper(session);
+    }
+
+    uint Login() => session.loginSession("127.0.0.22", "127.0.0.21", 5121, "", "", 10);
+
+    // Sends a structured packet whose one sequence runs the segment.
+    long RunSegment(string name)
+    {
+        helper.EC_StartStructuredPacket();
+        helper.EC_StartSequence(1);
+        helper.EC_RunSegment(name, 1);
+        helper.EC_EndSequence();
+        helper.EC_EndStructuredPacket();
+        return helper.EC_SendStructuredPacket();
+    }
+
+    [Fact]
+    public void FlushSendsALongListAndStartsANewPacket()
+    {
+        bool flushed = true;
+        helper.EC_StartPacket();
+        for (int i = 0; i < 4999; i++)
+            helper.EC_JumpAbs(i, i);
+        Assert.Equal(0, helper.EC_Flush(ref flushed));
+        Assert.False(flushed);
+
+        helper.EC_MarkAbs(1, 1);
+        // Not logged in, the packet is not sent and stays as it is.
+        Assert.Equal(1, helper.EC_Flush(ref flushed));
+        Assert.True(flushed);
+        Assert.EndsWith("</Data>\n", helper.EC_GetJobXml());
+
+        Assert.Equal(0u, Login());
+        helper.EC_StartPacket();
+        for (int i = 0; i < 5000; i++)
+            helper.EC_MarkAbs(i, i);
+        Assert.Equal(0, helper.EC_Flush(ref flushed));
+        Assert.True(flushed);
+        Assert.Equal(NewPacket, helper.EC_GetJobXml());
+    }
+
+    [Fact]
+    public void DeleteAllSegmentsForgetsTheDefinedSegments()
+    {
+        Login();
+        helper.EC_StartStructuredPacket();
+        helper.EC_StartDeferredSegment("Marks");
+        helper.EC_MarkAbs(1, 1);
+        helper.EC_EndDeferredSegment();
+        helper.EC_EndStructuredPacket();
+        Assert.Equal(0u, helper.EC_SendStructuredPacket());
+        Assert.Equal(0, RunSegment("Marks"));
+
+        Assert.Equal(0, helper.EC_DeleteAllSegments_ActionCmd());
+
+        Assert.NotEqual(0, RunSegment("Marks"));
+    }
+
+    [Theory]
+    [InlineData(0, 1)]
+    [InlineData(3, 3)]
+    [InlineData(9, 4)]
+    public void SelectCorTableSendsATableFromOneToFour(int table, int selected)
+    {
+        Login();
+
+        Assert.Equal(0, helper.EC_SelectCorTable(table));
+
+        Assert.StartsWith(NewPacket + "<set id='ActiveCorrectionTable'>" + selected + "</set>\n<ApplicationEvent>1; ", helper.EC_GetJobXml());
+    }
+}
