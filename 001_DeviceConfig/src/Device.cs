@@ -17,7 +17,7 @@ namespace DeviceConfig
 
         /// <summary>
         /// A dot whose colour tells the status: green when connected and idle, blue when connected
-        /// and busy, grey when disconnected, red on a fault.
+        /// and not idle, grey when disconnected, red on a fault.
         /// </summary>
         public void SetIcon()
         {

@@ -222,9 +222,8 @@ namespace CamTech
 
         public uint ReadFixedData(string storageName, out string data)
         {
-            string path = StoragePath(storageName + ".xml");
-            data = File.Exists(path) ? File.ReadAllText(path) : "";
-            return File.Exists(path) ? ErrNone : ErrNotFound;
+            data = File.ReadAllText(StoragePath(storageName + ".xml"));
+            return ErrNone;
         }
 
         public uint WriteFixedData(string data, string storageName)
@@ -242,14 +241,7 @@ namespace CamTech
         {
             string path = JobPath(location, name);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            try
-            {
-                write(path);
-            }
-            catch (FileNotFoundException)
-            {
-                return ErrNotFound;
-            }
+            write(path);
             return ErrNone;
         }
 

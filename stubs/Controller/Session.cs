@@ -34,7 +34,8 @@ namespace CamTech.SessionMain
 
         public string GetErrorCodeDescription(uint iCode) => Controller.Describe(iCode);
 
-        // Runs a call on the logged-in controller, one call at a time.
+        // Runs a call on the logged-in controller, one call at a time; a file of its storage or of
+        // this machine that cannot be read or written is reported as not found.
         uint Call(Func<Controller, uint> call)
         {
             Controller target = controller;

@@ -7,7 +7,6 @@ namespace Cti.Hardware.ScanDevice.Base
     [Flags]
     public enum DeviceStatusCategories
     {
-        None = 0,
         ConnectionStatusAndEngineFailure = 1,
         ScanningStatus = 2,
     }
