@@ -117,7 +117,7 @@ namespace CamTech
                     segments[element.GetAttribute("id")] = element.OuterXml;
                 else if (element.Name.ToLower() == "set")
                     settings[element.GetAttribute("id")] = element.InnerText;
-                else if (element.Name == "Sequence" && RunSequence(element) != ErrNone)
+                else if (element.Name == "Sequence" && !RunSequence(element))
                 {
                     jobState = JobError;
                     return ErrUnknownSegment;
@@ -127,7 +127,8 @@ namespace CamTech
             return ErrNone;
         }
 
-        uint RunSequence(XmlElement sequence)
+        // False at a segment to run that is not defined.
+        bool RunSequence(XmlElement sequence)
         {
             foreach (XmlElement command in sequence.ChildNodes.OfType<XmlElement>())
             {
@@ -137,9 +138,9 @@ namespace CamTech
                 else if (command.Name == "DeleteSegment")
                     segments.Remove(name);
                 else if (command.Name == "RunSegment" && !segments.ContainsKey(name))
-                    return ErrUnknownSegment;
+                    return false;
             }
-            return ErrNone;
+            return true;
         }
 
         public void DefineSegment(string name, string definition)
