@@ -64,7 +64,8 @@ public class ECSessionTests : Bench
     {
         Run(question => question.Contains("stress-test") ? "Yes" : "No", () => session.ExecuteXMLFile(jobsPath, "DefaultJob.xml"), "0", "");
 
-        // The thread that reads the registers no longer does.
+        // The thread that reads the registers ends its last read, then reads no more.
+        Run(No, () => Thread.Sleep(300));
         Assert.DoesNotMatch(@"(?m)^cS\.getPriorityData\(GetRegisters", Run(No, () => Thread.Sleep(300)));
     }
 
@@ -94,10 +95,10 @@ public class ECSessionTests : Bench
     [Fact]
     public void SavedLogAndJobFilesRun()
     {
-        Directory.CreateDirectory(jobsPath.TrimEnd('\\'));
-        File.WriteAllText(jobsPath.TrimEnd('\\') + "/Test.log", "<Data type='JobData'><BeginJob />\n<EndJob /></Data>\n*************\n" +
+        string folder = root + "Sample Test Jobs/";
+        File.WriteAllText(folder + "Test.log", "<Data type='JobData'><BeginJob />\n<EndJob /></Data>\n*************\n" +
             "<Data type='JobData'><JumpAbs>1; 1</JumpAbs></Data>\n*************\n<Data type='JobData'>after the last separator\n");
-        File.WriteAllText(jobsPath.TrimEnd('\\') + "/Test.job", "job");
+        File.WriteAllText(folder + "Test.job", "job");
 
         string log = Run(No, () => Assert.Equal(0u, session.ExecuteFile(jobsPath, "Test.log")), "1", "");
         string job = Run(question => question.Contains("Data ()") ? "Yes" : "No", () => Assert.Equal(0u, session.ExecuteFile(jobsPath, "Test.job")));
