@@ -20,8 +20,10 @@ public class Bench : IDisposable
         .GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 
     protected readonly string storage = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-    // Where ECSession finds its "Sample Test Jobs", as its start command sets it.
-    protected static readonly string jobsPath = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/Sample Test Jobs\\";
+    // The folder that holds "Sample Test Jobs", as the start command sets it, and that path as
+    // ECSession builds it.
+    protected static readonly string root = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+    protected static readonly string jobsPath = root + "Sample Test Jobs\\";
     /// <summary>The text of each message box, in the order shown.</summary>
     protected readonly List<string> boxes = new List<string>();
 
@@ -33,7 +35,7 @@ public class Bench : IDisposable
         File.WriteAllLines(list, controllers);
         Environment.SetEnvironmentVariable("CTI_CONTROLLER_LIST", list);
         Environment.SetEnvironmentVariable("CTI_CONTROLLER_STORAGE", storage);
-        Environment.SetEnvironmentVariable("CTI_SELLEZO_ROOT", AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/");
+        Environment.SetEnvironmentVariable("CTI_SELLEZO_ROOT", root);
     }
 
     public virtual void Dispose() => Directory.Delete(storage, true);
@@ -74,6 +76,5 @@ public class Bench : IDisposable
         return printed.ToString();
     }
 
-    protected static string Yes(string question) => "Yes";
     protected static string No(string question) => "No";
 }

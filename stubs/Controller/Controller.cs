@@ -217,9 +217,11 @@ namespace CamTech
         static string StoragePath(string name) =>
             Path.Combine(Environment.GetEnvironmentVariable("CTI_CONTROLLER_STORAGE") ?? "", name);
 
+        static string JobFolder(int location) => StoragePath("Location" + location);
+
         // Only the base name is kept, whatever folder the name gives.
         static string JobPath(int location, string name) =>
-            StoragePath(Path.Combine("Location" + location, name.Substring(name.LastIndexOfAny(new[] { '\\', '/' }) + 1)));
+            Path.Combine(JobFolder(location), name.Substring(name.LastIndexOfAny(new[] { '\\', '/' }) + 1));
 
         public uint ReadFixedData(string storageName, out string data)
         {
@@ -248,7 +250,7 @@ namespace CamTech
 
         public string JobNames(int location, out int count)
         {
-            string folder = Path.GetDirectoryName(JobPath(location, "-"));
+            string folder = JobFolder(location);
             string[] names = Directory.Exists(folder) ? Directory.GetFiles(folder).Select(Path.GetFileName).ToArray() : new string[0];
             count = names.Length;
             return "<JobList>" + string.Concat(names.Select(name => "<Job>" + name + "</Job>")) + "</JobList>";
