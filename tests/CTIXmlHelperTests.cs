@@ -37,7 +37,7 @@ public class CTIXmlHelperTests : Bench
 
         helper.EC_MarkAbs(1, 1);
         // Not logged in, the packet is not sent and stays as it is.
-        Assert.Equal(1, helper.EC_Flush(ref flushed));
+        Assert.Equal(2, helper.EC_Flush(ref flushed));
         Assert.True(flushed);
         Assert.EndsWith("</Data>\n", helper.EC_GetJobXml());
 

@@ -87,7 +87,7 @@ public class ECSessionTests : Bench
         string printed = Run(question => question.StartsWith("Do you want to EXECUTE LOCAL JOB ?") ? "Yes" : "No",
             () => session.SessionTest(), "1", "Missing.job");
 
-        Assert.Contains("name='Missing.job'/> </Data>, ) = 6 File not found", printed);
+        Assert.Contains("name='Missing.job'/> </Data>, ) = 7 File not found", printed);
         Assert.Contains("RESTART", boxes.Last());
         Assert.DoesNotContain(boxes, box => box.Contains("FPGA REGISTERS"));
     }
@@ -137,7 +137,7 @@ public class ECSessionTests : Bench
         // A failed login leaves the session logged out, so the second call tries again.
         string printed = Run(question => "OK", () => Assert.False(other.Login("127.0.0.21") || other.Login("127.0.0.21")));
 
-        Assert.Equal(2, Regex.Matches(printed, @"cS\.loginSession\(127\.0\.0\.21, 5999, \) = 2").Count);
+        Assert.Equal(2, Regex.Matches(printed, @"cS\.loginSession\(127\.0\.0\.21, 5999, \) = 3").Count);
         Assert.Equal(Enumerable.Repeat("ERROR: failed to login to target: 127.0.0.21", 2), boxes);
     }
 }

@@ -15,12 +15,13 @@ namespace CamTech
 {
     internal class Controller
     {
-        public const uint ErrNone = 0, ErrNotLoggedIn = 1, ErrLoginFailed = 2, ErrBadXml = 3, ErrUnknownSegment = 4,
-            ErrUnknownMessage = 5, ErrNotFound = 6, ErrUnknownClient = 7, ErrUnknownController = 8;
+        // Code 1 is a general failure, as the programs that use the controller take it.
+        public const uint ErrNone = 0, ErrNotLoggedIn = 2, ErrLoginFailed = 3, ErrBadXml = 4, ErrUnknownSegment = 5,
+            ErrUnknownMessage = 6, ErrNotFound = 7, ErrUnknownClient = 8, ErrUnknownController = 9;
 
         static readonly string[] errorDescriptions =
         {
-            "No error", "Not logged in", "Login failed: no controller at this address and port", "Data is not well-formed XML",
+            "No error", "General failure", "Not logged in", "Login failed: no controller at this address and port", "Data is not well-formed XML",
             "Unknown segment", "Unknown message", "File not found", "Unknown broadcast client", "Controller not found",
         };
 
