@@ -98,7 +98,7 @@ namespace ZendeNor
 
                 // Each of the three options adds 2, so 6 means all of them were parsed. A repeated
                 // option also adds 2, so "-v 2.4 -v 2.3 -i f" reaches 6 without an output path and
-                // fails later at the copy.
+                // fails later at the copy; more than 6 means an option was repeated.
                 if (valid && count == 6)
                 {
                     if (File.Exists(inputFile))
@@ -150,6 +150,11 @@ namespace ZendeNor
                         valid = false;
                         msg = "Input file does not exists";
                     }
+                }
+                else if (valid)
+                {
+                    valid = false;
+                    msg = "An option is given more than once";
                 }
             }
             else
