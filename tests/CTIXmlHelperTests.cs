@@ -1,4 +1,6 @@
+using System.Globalization;
 using CamTech.SessionMain;
+using SBCLDevIO;
 using Xunit;
 
 public class CTIXmlHelperTests : Bench
@@ -63,8 +65,49 @@ public class CTIXmlHelperTests : Bench
         Assert.Equal(0, RunSegment("Marks"));
 
         Assert.Equal(0, helper.EC_DeleteAllSegments_ActionCmd());
+        // A blank packet follows the deletion to run it.
+        Assert.StartsWith(NewPacket + "<ApplicationEvent>1; ", helper.EC_GetJobXml());
 
         Assert.NotEqual(0, RunSegment("Marks"));
+    }
+
+    [Theory]
+    [InlineData(ScanHead.SH_Head2, "0x00007700; 0x00007700")]
+    [InlineData(ScanHead.SH_HeadBoth, "0x00007777; 0x00007777")]
+    public void GsbSettleCheckWatchesTheStatusByteOfEachHead(ScanHead head, string maskAndValue)
+    {
+        helper.EC_SetScanHeadSettleCheckMode(head, 80, SettleCheckPort.SettleCheckPort_GSBStatus, SettleCheckMode.SettleCheckMode_BeforeFiring);
+
+        Assert.Equal("<set id='SettleCheckMode'>3; " + maskAndValue + "; 10000; 80; 0</set>\n", helper.EC_GetJobXml());
+    }
+
+    [Fact]
+    public void LaserPulsesShareTheirPeriodAndTimesAreInLaserTicks()
+    {
+        // 0.01 us a tick until a resolution is set.
+        helper.EC_SetLaserTimings(100, 10, 5, 20);
+        helper.EC_StartJumpAndFireList(2.5f, 3, 0);
+
+        Assert.Equal("<set id='LaserPulse'>1; 1000; 10000</set>\n<set id='LaserPulse'>2; 2000; 10000</set>\n" +
+            "<JumpAndFireList LaserOnTime='250' LaserOnDelay='3' OutputMode='0'>\n", helper.EC_GetJobXml());
+    }
+
+    [Fact]
+    public void NumbersAreWrittenWithADecimalPointInEveryCulture()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            helper.EC_JumpAbs(1.5f, -2.25f);
+            helper.EC_AddPtToJumpAndDrillList(0.5f, 1);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        Assert.Equal("<JumpAbs>1.5; -2.25</JumpAbs>\n<Pt>0.5; 1</Pt>\n", helper.EC_GetJobXml());
     }
 
     [Theory]

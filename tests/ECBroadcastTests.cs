@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using CamTech.ECUtilsMain;
 using Xunit;
 
@@ -38,6 +40,20 @@ public class ECBroadcastTests : Bench
         Assert.Equal(ECUtils.SUCCESS, search.ReadStatInfo("MSN-1", out info));
         search.ClearBroadcastList();
         Assert.NotEqual(ECUtils.SUCCESS, search.ReadStatInfo("MSN-1", out info));
+    }
+
+    [Fact]
+    public void ASearchFindsTheControllersOnEveryInterface()
+    {
+        File.AppendAllLines(Environment.GetEnvironmentVariable("CTI_CONTROLLER_LIST"), new[] { "MSN-2 127.0.0.31 127.0.0.32 5131 127.0.0.9" });
+        Environment.SetEnvironmentVariable("CTI_LOCAL_ADDRESSES", "127.0.0.1,127.0.0.9");
+
+        Assert.Equal(ECUtils.SUCCESS, search.SearchSMCs(out int count, out string list, 1));
+        Assert.Equal(2, count);
+        Assert.Contains("name='MSN-1'", list);
+        // The controller on the second interface is read through the client that found it.
+        Assert.Equal(ECUtils.SUCCESS, search.ReadSysInfo("MSN-2", out string info));
+        Assert.Equal(5131, search.iCurrECPortNumber);
     }
 
     [Theory]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Collections.Generic;
@@ -55,13 +56,13 @@ public class CTIXmlHelper
 
     /// <summary>
     /// Wrapper around StringBuilder.AppendFormat, used to append command and parameters to
-    /// the joblist.
+    /// the joblist. Numbers are written in the invariant culture, with a decimal point.
     /// </summary>
     /// <param name="fmt">Format string describing the parameters, same as Console.WriteLine</param>
     /// <param name="vars">Variable arg list of parameters, same as Console.WriteLine</param>
     void EC_AppendJobList(string fmt, params object[] vars)
 	{
-		m_jobList.AppendFormat(fmt, vars);
+		m_jobList.AppendFormat(CultureInfo.InvariantCulture, fmt, vars);
 	}
 
 	/// <summary>
@@ -99,7 +100,7 @@ public class CTIXmlHelper
 	public void EC_AddPtsToJumpAndDrillList(List<JumpAndDrillPoint> points)
 	{
 		for (int i = 0; i < points.Count; i++)
-			m_jobList.AppendFormat("<Pt>{0}; {1}</Pt>\n", points[i].x, points[i].y);
+			m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}</Pt>\n", points[i].x, points[i].y);
 
 		m_cmdsProcessed += points.Count;
 	}
@@ -111,7 +112,7 @@ public class CTIXmlHelper
 	public void EC_AddPtsToJumpAndFireList(JumpAndFirePoint2D[] points)
 	{
 		for (int i = 0; i < points.Length; ++i)
-			m_jobList.AppendFormat("<Pt>{0}; {1}; 0; {2}</Pt>\n", points[i].x, points[i].y, EC_uSecToLaserTicks(points[i].laserData));
+			m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}; 0; {2}</Pt>\n", points[i].x, points[i].y, EC_uSecToLaserTicks(points[i].laserData));
 
 		m_cmdsProcessed += points.Length;
 	}
@@ -121,7 +122,7 @@ public class CTIXmlHelper
   /// </summary>
   public void EC_AddPtToJumpAndDrillList(float x, float y)
   {
-    m_jobList.AppendFormat("<Pt>{0}; {1}</Pt>\n", x, y);
+    m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}</Pt>\n", x, y);
     m_cmdsProcessed++;
   }
 
@@ -130,7 +131,7 @@ public class CTIXmlHelper
   /// </summary>
   public void EC_AddPtToJumpAndFireList(float x, float y, float z, float pulseWidthInUsec)
   {
-    m_jobList.AppendFormat("<Pt>{0}; {1}; {2}; {3}</Pt>\n", x, y, z, EC_uSecToLaserTicks(pulseWidthInUsec));
+    m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}; {2}; {3}</Pt>\n", x, y, z, EC_uSecToLaserTicks(pulseWidthInUsec));
     m_cmdsProcessed++;
   }
 
@@ -149,7 +150,7 @@ public class CTIXmlHelper
     ulong rc = EC_SendStructuredPacket();
 
     long result = (long)rc;
-    if (rc != 0)
+    if (rc == 0)
 		{
 			// Blank packet to execute it
 			EC_StartPacket();
@@ -415,12 +416,13 @@ public class CTIXmlHelper
   }
 
   /// <summary>
-  /// EZCAD2 set laser pusle 1 period, and delay + pulse 2 period. Units in microseconds.
+  /// EZCAD2 set laser pusle 1 period, and delay + pulse 2 period. Units in microseconds. Both pulses
+  /// share the period; the pulse 2 delay has no setting of its own here.
   /// </summary>
   public void EC_SetLaserTimings(float periodInUsec, float pulse1InUsec, float pulse2DelayInUsec, float pulse2InUsec)
   {
     EC_SetLaserPulse(1, pulse1InUsec, periodInUsec);
-    EC_SetLaserPulse(2, pulse2InUsec, pulse2DelayInUsec);
+    EC_SetLaserPulse(2, pulse2InUsec, periodInUsec);
   }
 
   /// <summary>
@@ -467,13 +469,13 @@ public class CTIXmlHelper
             break;
 
           case ScanHead.SH_Head2:
-            mask = (GSB_XANDYSTATUSBITS >> 4);
-            value = (GSB_XANDYREADYBITS >> 4);
+            mask = (GSB_XANDYSTATUSBITS << 8);
+            value = (GSB_XANDYREADYBITS << 8);
             break;
 
           case ScanHead.SH_HeadBoth:
-            mask = GSB_XANDYSTATUSBITS;
-            value = GSB_XANDYREADYBITS;
+            mask = GSB_XANDYSTATUSBITS | (GSB_XANDYSTATUSBITS << 8);
+            value = GSB_XANDYREADYBITS | (GSB_XANDYREADYBITS << 8);
             break;
         }
         break;
@@ -597,7 +599,7 @@ public class CTIXmlHelper
   public void EC_StartJumpAndFireList(float LaserOnTimeInUsec, float LaserOnDelayInUsec, ushort OutputMode)
   {
     EC_AppendJobList("<JumpAndFireList LaserOnTime='{0}' LaserOnDelay='{1}' OutputMode='{2}'>\n",
-        LaserOnTimeInUsec, LaserOnDelayInUsec, OutputMode);
+        EC_uSecToLaserTicks(LaserOnTimeInUsec), LaserOnDelayInUsec, OutputMode);
   }
 
   /// <summary>

@@ -155,14 +155,20 @@ public class ECBroadcast
 
       for (int k=0; k<iPollCnt; k++) 
       {
+         // Each pass joins the answers of every attached client, one for each network interface,
+         // so the result is the last poll pass's controllers on all interfaces.
+         iServerCount = 0;
+         strServerList = "";
          for(int i=0; i<ClientIDs.Count; i++) 
          {
             if(-1 != (int)ClientIDs[i])
             {
-               // Each client overwrites the count and list, so the result is the last attached
-               // client's answer in the last poll pass, not a merge across network interfaces.
-               uiRetCode = oBroadcast.getServerList((int)ClientIDs[i], out iServerCount, out strServerList);
-               oBroadcast.DbgWrite(0, "Server count: "+iServerCount.ToString("0 "));
+               int iCount;
+               string strList;
+               uiRetCode = oBroadcast.getServerList((int)ClientIDs[i], out iCount, out strList);
+               iServerCount += iCount;
+               strServerList += strList;
+               oBroadcast.DbgWrite(0, "Server count: "+iCount.ToString("0 "));
             }
          }
          // One pause per pass, so iPollCnt is roughly the search time in seconds; MainClass passes
@@ -205,9 +211,9 @@ public class ECBroadcast
       uiRetCode = ECUtils.FAILURE;
       int iDataType = (int) BroadcastDataTypes.SystemInfo;
 
-      // Always asks through piClientId, which after attaching is the first attached client,
-      // whatever client saw the controller.
-      uiRetCode = oBroadcast.getBroadcastData(piClientId, strECName, iDataType, out strSysInfo);
+      // Asks each attached client in turn until one of them has seen the controller.
+      for(int i=0; i<ClientIDs.Count && uiRetCode != ECUtils.SUCCESS; i++)
+         uiRetCode = oBroadcast.getBroadcastData((int)ClientIDs[i], strECName, iDataType, out strSysInfo);
       if(uiRetCode == ECUtils.SUCCESS)
       {
          oECUtils.LogWrite(0, "\r\n SUCCESS cA.getBroadcastData('" + strECName + "', 0x" + iDataType.ToString("x8") + ")\r\n");
@@ -250,7 +256,9 @@ public class ECBroadcast
       strStatInfo = "";
 
       int iDataType = (int) BroadcastDataTypes.StatusInfo;
-      uint uiRetCode = oBroadcast.getBroadcastData(piClientId, strECName, iDataType, out strStatInfo);
+      uint uiRetCode = ECUtils.FAILURE;
+      for(int i=0; i<ClientIDs.Count && uiRetCode != ECUtils.SUCCESS; i++)
+         uiRetCode = oBroadcast.getBroadcastData((int)ClientIDs[i], strECName, iDataType, out strStatInfo);
       if(uiRetCode == ECUtils.SUCCESS)
       {
          oECUtils.LogWrite(0, "\r\n SUCCESS cA.getBroadcastData('" + strECName + "', " + iDataType.ToString("x8") + ")\r\n");

@@ -1,6 +1,6 @@
 // Stand-in for the vendor's controller SDK (CamTech.BroadcastMain), which can't be had: the search
-// for controllers, called members only. Nothing is sent to the broadcast group: a search finds the
-// controllers of the list that Controller.cs reads.
+// for controllers, called members only. Nothing is sent to the broadcast group: a client's search
+// finds the controllers of the list that Controller.cs reads that answer on the client's interface.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +13,8 @@ namespace CamTech.BroadcastMain
 
         // The controllers that each attached client has found since its list was last cleared.
         readonly Dictionary<int, Dictionary<string, Controller>> clients = new Dictionary<int, Dictionary<string, Controller>>();
+        // The local address that each client is attached on.
+        readonly Dictionary<int, string> interfaces = new Dictionary<int, string>();
         int lastClientId;
         bool dbgEnabled;
         int dbgLevel;
@@ -23,6 +25,7 @@ namespace CamTech.BroadcastMain
             {
                 piClientId = ++lastClientId;
                 clients[piClientId] = new Dictionary<string, Controller>();
+                interfaces[piClientId] = strLocalAddress;
             }
             return Controller.ErrNone;
         }
@@ -52,7 +55,7 @@ namespace CamTech.BroadcastMain
             {
                 if (!clients.TryGetValue(iClientId, out Dictionary<string, Controller> found))
                     return Controller.ErrUnknownClient;
-                foreach (Controller controller in Controller.List())
+                foreach (Controller controller in Controller.List().Where(c => c.Interface == interfaces[iClientId]))
                     found[controller.Name] = controller;
                 iServerCount = found.Count;
                 strServerList = "<DeviceList>" + string.Concat(found.Values.Select(c => "<Device name='" + c.Name + "' ip='" +

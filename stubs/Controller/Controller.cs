@@ -1,9 +1,10 @@
 // Stand-in for a scan controller, which is a device: it plays one in this process, drives nothing
 // and sends nothing over the network. The controllers are listed in the file that the environment
-// variable CTI_CONTROLLER_LIST names, one a line: name, address, local-only address and port,
-// separated by white space (lines that start with '#' are passed over). Fixed data and saved jobs
-// are kept in the folder that CTI_CONTROLLER_STORAGE names: fixed data as <storage name>.xml, jobs
-// in Location<N>/ for each location.
+// variable CTI_CONTROLLER_LIST names, one a line: name, address, local-only address, port and, where
+// given, the local address of the network interface that it answers on (else the loopback one,
+// 127.0.0.1), separated by white space (lines that start with '#' are passed over). Fixed data and
+// saved jobs are kept in the folder that CTI_CONTROLLER_STORAGE names: fixed data as <storage
+// name>.xml, jobs in Location<N>/ for each location.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,7 +32,7 @@ namespace CamTech
 
         static readonly Dictionary<string, Controller> known = new Dictionary<string, Controller>();
 
-        public string Name, Address, LocalAddress;
+        public string Name, Address, LocalAddress, Interface;
         public int Port;
         uint jobState;
         readonly Dictionary<string, string> segments = new Dictionary<string, string>();
@@ -70,6 +71,7 @@ namespace CamTech
                 controller.Address = fields[1];
                 controller.LocalAddress = fields[2];
                 controller.Port = int.Parse(fields[3]);
+                controller.Interface = fields.Length > 4 ? fields[4] : "127.0.0.1";
                 list.Add(controller);
             }
             return list;

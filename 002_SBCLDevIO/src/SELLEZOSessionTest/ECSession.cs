@@ -323,6 +323,7 @@ public class ECSession
                 string strReg_Perm = "";
                 StreamReader strmReader = new StreamReader(strPath + "CorrRotated10Degrees.xml");
                 strReg_Perm = strmReader.ReadToEnd();
+                strmReader.Close();
                 iRet = cS.sendStreamData(strReg_Perm, SELLEZO_TIMEOUT);
                 oECUtils.DisplayErr(iRet, cS.GetErrorCodeDescription(iRet), "cS.sendStreamData", "CorrectionData", "CorrRotated10Degrees.xml", strReg_Perm);
             }
@@ -830,6 +831,9 @@ public class ECSession
 
             /* Send xml initialization job. */
             iRet = helper.EC_SendPacket();
+            // Once the initialization job has enabled the laser, the disable packet below is sent
+            // even when the segment fails; the first error is the one returned.
+            bool bLaserEnabled = (iRet == Session.ERR_NONE);
             if (iRet == Session.ERR_NONE)
             {
                 /* Send segment xml stream JumpAndFireList command 
@@ -841,8 +845,7 @@ public class ECSession
                     iRet = ExecuteSegmentJobTest(strSegmentName);
                 }
             }
-            // On any earlier error this disable packet is skipped.
-            if (iRet == Session.ERR_NONE)
+            if (bLaserEnabled)
             {
                 /* Start of final laser disable Job .... Send final laser disable job. */
                 helper.EC_StartPacket();
@@ -853,7 +856,9 @@ public class ECSession
 
                 helper.EC_EndPacket();
 
-                iRet = helper.EC_SendPacket();
+                uint iDisableRet = helper.EC_SendPacket();
+                if (iRet == Session.ERR_NONE)
+                    iRet = iDisableRet;
             }
         }
         return iRet;
@@ -936,6 +941,8 @@ public class ECSession
 
             /* Send xml initialization job. */
             iRet = helper.EC_SendPacket();
+            // As in the jump-and-fire test, an enabled laser is always disabled again.
+            bool bLaserEnabled = (iRet == Session.ERR_NONE);
             if (iRet == Session.ERR_NONE)
             {
                 /* Send segment xml stream JumpAndDrillList command */
@@ -946,7 +953,7 @@ public class ECSession
                     iRet = ExecuteSegmentJobTest(strSegmentName);
                 }
             }
-            if (iRet == Session.ERR_NONE)
+            if (bLaserEnabled)
             {
                 /* Start of final laser disable Job .... Send final laser disable job. */
                 helper.EC_StartPacket();
@@ -957,7 +964,9 @@ public class ECSession
 
                 helper.EC_EndPacket();
 
-                iRet = helper.EC_SendPacket();
+                uint iDisableRet = helper.EC_SendPacket();
+                if (iRet == Session.ERR_NONE)
+                    iRet = iDisableRet;
             }
         }
         return iRet;
@@ -1015,11 +1024,13 @@ public class ECSession
         } // try 
         catch (Exception Oops)
         {
-            // After an exception the session is logged out here, but the method still returns
-            // true.
+            // After an exception the session is logged out here, its address is cleared so that a
+            // later Login logs in again, and the method returns false.
             cS.DbgWrite(0, "Unexpected SELLEZOSession Server exception: " + Oops.Message + "\n");
             cS.DbgWrite(0, "\n\n Exiting test.  logoutSession( ) .......\n");
             uint iRetry = cS.logoutSession(SELLEZO_TIMEOUT);
+            _strAddress = "";
+            return false;
         }
         return true;
     } // .. SessionTest()
@@ -1351,6 +1362,7 @@ public class ECSession
         catch (Exception error) {
             cS.DbgWrite(0, "ERROR: Unable to read file: " + strPath + strFileName);
             cS.DbgWrite(0, error.Message);
+            return 1;
         }
         return iRet;
     }
