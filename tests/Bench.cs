@@ -36,7 +36,7 @@ public class Bench : IDisposable
         Environment.SetEnvironmentVariable("CTI_CONTROLLER_LIST", list);
         Environment.SetEnvironmentVariable("CTI_CONTROLLER_STORAGE", storage);
         Environment.SetEnvironmentVariable("CTI_SELLEZO_ROOT", root);
-        // This machine's one network interface, the loopback one, where the controllers answer.
+        // The stand-in sees one network interface, the loopback one, where the controllers answer.
         Environment.SetEnvironmentVariable("CTI_LOCAL_ADDRESSES", "127.0.0.1");
     }
 
