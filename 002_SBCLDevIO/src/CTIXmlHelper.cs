@@ -100,7 +100,7 @@ public class CTIXmlHelper
 	public void EC_AddPtsToJumpAndDrillList(List<JumpAndDrillPoint> points)
 	{
 		for (int i = 0; i < points.Count; i++)
-			m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}</Pt>\n", points[i].x, points[i].y);
+			EC_AppendJobList("<Pt>{0}; {1}</Pt>\n", points[i].x, points[i].y);
 
 		m_cmdsProcessed += points.Count;
 	}
@@ -112,7 +112,7 @@ public class CTIXmlHelper
 	public void EC_AddPtsToJumpAndFireList(JumpAndFirePoint2D[] points)
 	{
 		for (int i = 0; i < points.Length; ++i)
-			m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}; 0; {2}</Pt>\n", points[i].x, points[i].y, EC_uSecToLaserTicks(points[i].laserData));
+			EC_AppendJobList("<Pt>{0}; {1}; 0; {2}</Pt>\n", points[i].x, points[i].y, EC_uSecToLaserTicks(points[i].laserData));
 
 		m_cmdsProcessed += points.Length;
 	}
@@ -122,7 +122,7 @@ public class CTIXmlHelper
   /// </summary>
   public void EC_AddPtToJumpAndDrillList(float x, float y)
   {
-    m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}</Pt>\n", x, y);
+    EC_AppendJobList("<Pt>{0}; {1}</Pt>\n", x, y);
     m_cmdsProcessed++;
   }
 
@@ -131,7 +131,7 @@ public class CTIXmlHelper
   /// </summary>
   public void EC_AddPtToJumpAndFireList(float x, float y, float z, float pulseWidthInUsec)
   {
-    m_jobList.AppendFormat(CultureInfo.InvariantCulture, "<Pt>{0}; {1}; {2}; {3}</Pt>\n", x, y, z, EC_uSecToLaserTicks(pulseWidthInUsec));
+    EC_AppendJobList("<Pt>{0}; {1}; {2}; {3}</Pt>\n", x, y, z, EC_uSecToLaserTicks(pulseWidthInUsec));
     m_cmdsProcessed++;
   }
 
