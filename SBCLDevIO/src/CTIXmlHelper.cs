@@ -19,7 +19,7 @@ public class CTIXmlHelper
 	const uint XY2_XANDYREADYBITS = 0x8080;
 	const uint XY2_XANDYREADYSTATE = 0x8080;	// Both X & Y state e.q. ready
 	const uint XY2_ALWAYSZEROBITS = 0x202;   // Port 0x0082 Bits 1,9
-	const uint XY2_ALWAYSSEROSTATE = 0;      // All always-zero bits off
+	const uint XY2_ALWAYSZEROSTATE = 0;      // All always-zero bits off
 	const uint XY2_ALLBITS = 0xffff;
 	const uint XY2_ALLBITSSTATE = 0xfdfd;    // Keep in sync with above...
 	const uint GSB_XANDYSTATUSBITS = 0x77;		// X&Y Error bits
@@ -33,7 +33,6 @@ public class CTIXmlHelper
     public string jobList
 	{
 		get { return m_jobList.ToString(); }
-		private set { }
 	}
 
     private int m_iJobMarker = 0;
@@ -51,7 +50,7 @@ public class CTIXmlHelper
         session = theSession;
 	}
  
-    #region AlgoCode(PortAlgorithm)
+    #region Helpers
     private long round(double r) => (long)Math.Round(r, MidpointRounding.AwayFromZero);
 
     /// <summary>
@@ -147,9 +146,9 @@ public class CTIXmlHelper
 		EC_DeleteAllSegments();
 		EC_EndSequence();
 		EC_EndStructuredPacket();
-    ulong rc = EC_SendStructuredPacket();
+    uint rc = EC_SendStructuredPacket();
 
-    long result = (long)rc;
+    long result = rc;
     if (rc == 0)
 		{
 			// Blank packet to execute it
@@ -190,7 +189,7 @@ public class CTIXmlHelper
   /// </summary>
   public void EC_EndPacket()
 	{
-		const ushort EVENT_JOBMARKER = (ushort)(0x1);
+		const ushort EVENT_JOBMARKER = 0x1;
 		
     EC_ApplicationEvent(EVENT_JOBMARKER, (ushort)(++m_iJobMarker));
 
@@ -291,9 +290,7 @@ public class CTIXmlHelper
   {
     int bmcModeBits = 0x900;
 
-    int BMCModeBits = bmcModeBits | 0x4;
-
-    EC_SetLaserModeConfig((ushort)(state ? BMCModeBits : bmcModeBits));
+    EC_SetLaserModeConfig((ushort)(state ? bmcModeBits | 0x4 : bmcModeBits));
   }
 
   /// <summary>
@@ -362,7 +359,7 @@ public class CTIXmlHelper
   public void EC_SetLaserPowerPercent(float powerPct)
 	{
 		EC_WriteDigital(0x66, 27);
-		EC_WriteAnalog(0x01, (ushort)0xccc);
+		EC_WriteAnalog(0x01, 0xccc);
 		EC_SetLaserPower((byte)((powerPct / 100.0d) * 255.0d));
 	}
 
@@ -400,7 +397,7 @@ public class CTIXmlHelper
     if (ticksPer10Usec == 0)
       ticksPer10Usec = 5;
 
-    m_fLaserTimingResolutionInUsecPerTick = ticksPer10Usec * (float)laserTimingResolutionInUsecPerTick;
+    m_fLaserTimingResolutionInUsecPerTick = ticksPer10Usec * laserTimingResolutionInUsecPerTick;
 
     EC_AppendJobList("<set id='LaserTiming'>{0}</set>\n", ticksPer10Usec);
     ++m_cmdsProcessed;
@@ -663,7 +660,7 @@ public class CTIXmlHelper
 	{
     EC_WriteDigital(0x66, val);
 	}
-	#endregion (PortAlgorithm)
+	#endregion
 
   #region Job settings
   public void EC_SetJobUnits(JobUnits jobUnits)
