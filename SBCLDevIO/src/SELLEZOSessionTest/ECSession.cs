@@ -42,7 +42,7 @@ public class ECSession
     /// </summary>
     private bool bFixedDataEventArrived = false;
     private string _LocalIPAddress;
-    public string m_LocalIPAddress {
+    public string LocalIPAddress {
         get => _LocalIPAddress;
         set { _LocalIPAddress = value; } }
 
@@ -320,12 +320,12 @@ public class ECSession
             {
                 // If the file cannot be read, the exception is only logged and iRet keeps the
                 // transform result, so a missing file does not stop the test loop.
-                string strReg_Perm = "";
+                string strCorrectionData = "";
                 StreamReader strmReader = new StreamReader(strPath + "CorrRotated10Degrees.xml");
-                strReg_Perm = strmReader.ReadToEnd();
+                strCorrectionData = strmReader.ReadToEnd();
                 strmReader.Close();
-                iRet = cS.sendStreamData(strReg_Perm, SELLEZO_TIMEOUT);
-                oECUtils.DisplayErr(iRet, cS.GetErrorCodeDescription(iRet), "cS.sendStreamData", "CorrectionData", "CorrRotated10Degrees.xml", strReg_Perm);
+                iRet = cS.sendStreamData(strCorrectionData, SELLEZO_TIMEOUT);
+                oECUtils.DisplayErr(iRet, cS.GetErrorCodeDescription(iRet), "cS.sendStreamData", "CorrectionData", "CorrRotated10Degrees.xml", strCorrectionData);
             }
             catch (Exception error)
             {
@@ -349,7 +349,7 @@ public class ECSession
                 iRet = ReadFixedData(out strFixedData, iFixedDataType[i], strStorageName[i]);
 
                 /* Write fixeddata XML. */
-                if (iRet == 0)  // No Read Error.
+                if (iRet == Session.ERR_NONE)  // No Read Error.
                     iRet = WriteFixedData(strFixedData, iFixedDataType[i], strStorageName[i]);
             }
             /* Return a xml list of all config files in the controller. */
@@ -823,7 +823,7 @@ public class ECSession
             helper.EC_SetJumpSpeed(jumpSpeed);
 
             /* Jump to start. */
-            helper.EC_JumpAbsEx((float)points[0].x, (float)points[0].y, 0.0f);
+            helper.EC_JumpAbsEx(points[0].x, points[0].y, 0.0f);
             /* Enable laser. */
             helper.EC_LaserEnable(true);
 
@@ -933,7 +933,7 @@ public class ECSession
             helper.EC_SetJumpSpeed(jumpSpeed);
 
             /* Jump to start. */
-            helper.EC_JumpAbsEx((float)points[0].x, (float)points[0].y, 0.0f);
+            helper.EC_JumpAbsEx(points[0].x, points[0].y, 0.0f);
             /* Enable laser. */
             helper.EC_LaserEnable(true);
 
@@ -1028,7 +1028,7 @@ public class ECSession
             // later Login logs in again, and the method returns false.
             cS.DbgWrite(0, "Unexpected SELLEZOSession Server exception: " + Oops.Message + "\n");
             cS.DbgWrite(0, "\n\n Exiting test.  logoutSession( ) .......\n");
-            uint iRetry = cS.logoutSession(SELLEZO_TIMEOUT);
+            cS.logoutSession(SELLEZO_TIMEOUT);
             _strAddress = "";
             return false;
         }
@@ -1093,12 +1093,12 @@ public class ECSession
         oECUtils.DisplayErr(iRet, cS.GetErrorCodeDescription(iRet), "cS.sendFixedData", strStorageName, "", strFixedData);
         if (iRet == Session.ERR_NONE) // No send talk error.
         {
-            int bTimeout = 0;
+            int iWaitCount = 0;
             while (!bFixedDataEventArrived)
             {
                 Thread.Sleep(100);   // Wait .1 second in Handler can be called at any time after write() contake done
                 // A timeout is only logged; iRet still reports the send result, 0 on success.
-                if (bTimeout++ > iTimeOut)
+                if (iWaitCount++ > iTimeOut)
                 {
                     cS.DbgWrite(0, "TIMEOUT: " + (iTimeOut / 10).ToString() + " sec waiting for FixedData Event Done.\n");
                     break;
@@ -1413,10 +1413,10 @@ public class ECSession
         if (points == null)
             return 0;
         // The count is cast to ushort, so more than 65535 points would wrap around.
-        ushort segementCount = (ushort)points.Length;
-        float[] x = new float[segementCount];
-        float[] y = new float[segementCount];
-        uint[] laserData = new uint[segementCount];
+        ushort pointCount = (ushort)points.Length;
+        float[] x = new float[pointCount];
+        float[] y = new float[pointCount];
+        uint[] laserData = new uint[pointCount];
         for (int i = 0; i < points.Length; i++)
         {
             x[i] = points[i].x;
@@ -1424,17 +1424,17 @@ public class ECSession
             laserData[i] = (uint)points[i].laserData;
         }
         // Passing null for z sends a 2D list through the 3D call.
-        return cS.sendJumpAndFireListSegment3D(segementCount, x, y, null, laserData, outputMode, laserOnDelay, laserOnTime, strSegmentName);
+        return cS.sendJumpAndFireListSegment3D(pointCount, x, y, null, laserData, outputMode, laserOnDelay, laserOnTime, strSegmentName);
     }
 
     private uint SendJumpAndDrillListSegment(string strSegmentName, JumpAndDrillPoint[] points, ushort laserOnTime, ushort laserFireMode, ushort laserSyncPin, ushort laserSyncPinState)
     {
         if (points == null)
             return 0;  // Ignore empty points file.
-        ushort x_CNT = (ushort)points.Length;
+        ushort pointCount = (ushort)points.Length;
         // Initialize arrays once for all requested segmentRepeatCounts.
-        float[] x = new float[x_CNT];
-        float[] y = new float[x_CNT];
+        float[] x = new float[pointCount];
+        float[] y = new float[pointCount];
         
 
         // Build arrays of points:
@@ -1443,7 +1443,7 @@ public class ECSession
             x[i] = points[i].x;
             y[i] = points[i].y;           
         }
-        return cS.sendJumpAndDrillListSegment((uint)x_CNT, x, y, laserOnTime, laserFireMode, laserSyncPin, laserSyncPinState, strSegmentName);
+        return cS.sendJumpAndDrillListSegment(pointCount, x, y, laserOnTime, laserFireMode, laserSyncPin, laserSyncPinState, strSegmentName);
     }
 
     /// <summary>
@@ -1469,37 +1469,37 @@ public class ECSession
     {
         // Clicking OK or Cancel sets DialogResult and closes the dialog; anything other than OK
         // returns an empty string.
-        Form prompBox = new Form {Size = new Size(400, 200)};
+        Form promptBox = new Form {Size = new Size(400, 200)};
 
         TextBox box = new TextBox();
         box.Multiline = true;
         box.Margin = new Padding(10);
         box.Text = preInput;
         box.Dock = DockStyle.Fill;
-        prompBox.Controls.Add(box);
+        promptBox.Controls.Add(box);
 
         Label text = new Label();
         text.Text = prompt;
         text.Margin = new Padding(10);
         text.Dock = DockStyle.Top;
-        prompBox.Controls.Add(text);
+        promptBox.Controls.Add(text);
 
         Button ok = new Button();
         ok.Text = "OK";
         ok.Margin = new Padding(10);
         ok.Dock = DockStyle.Bottom;
         ok.DialogResult = DialogResult.OK;
-        prompBox.Controls.Add(ok);
+        promptBox.Controls.Add(ok);
 
         Button cancel = new Button();
         cancel.Text = "Cancel";
         cancel.Margin = new Padding(10);
         cancel.Dock = DockStyle.Bottom;
         cancel.DialogResult = DialogResult.Cancel;
-        prompBox.Controls.Add(cancel);
+        promptBox.Controls.Add(cancel);
 
         String returnData = "";
-        if (prompBox.ShowDialog() == DialogResult.OK)
+        if (promptBox.ShowDialog() == DialogResult.OK)
         {
             returnData = box.Text;
         }
@@ -1610,7 +1610,7 @@ public class ECSession
         int i = 0;  //Used for sendStreamData( ) messages, but can be added to other xml data calls....to differentate multiple calls.
         // On data ID 2 with error code 5 the handler resends strTstJobStream immediately, which is
         // the last job stream loaded.
-        if ((puiDataID == 2) && (puiErrorCode == 5))
+        if ((puiDataID == (uint)DataEventDataId.ServerErrors) && (puiErrorCode == 5))
         {
             cS.DbgWrite(0, "\n****** Retrying last job after an FPGA sendData() Timeout and Abort.\n");
             uint iRet = cS.sendStreamData(strTstJobStream, SELLEZO_TIMEOUT);  // Retry the send
