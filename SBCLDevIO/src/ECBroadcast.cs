@@ -219,24 +219,24 @@ public class ECBroadcast
          oECUtils.LogWrite(0, "\r\n SUCCESS cA.getBroadcastData('" + strECName + "', 0x" + iDataType.ToString("x8") + ")\r\n");
          oECUtils.LogWrite(3, strSysInfo);
 
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "AVer",       null, out strCurrServerVer);
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "FPGAFirmVer",null, out strCurrFpgaVer);
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "ObjExtVer",  null, out strCurrObjExtVer);
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "IP",         null, out strCurrECAddress);
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "NetMask",    null, out strCurrNetMask);
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "MSN",        null, out strCurrMSN);
+         oECUtils.ReadFromXML(strSysInfo, 0, "AVer",       null, out strCurrServerVer);
+         oECUtils.ReadFromXML(strSysInfo, 0, "FPGAFirmVer",null, out strCurrFpgaVer);
+         oECUtils.ReadFromXML(strSysInfo, 0, "ObjExtVer",  null, out strCurrObjExtVer);
+         oECUtils.ReadFromXML(strSysInfo, 0, "IP",         null, out strCurrECAddress);
+         oECUtils.ReadFromXML(strSysInfo, 0, "NetMask",    null, out strCurrNetMask);
+         oECUtils.ReadFromXML(strSysInfo, 0, "MSN",        null, out strCurrMSN);
             
          string strTemp="";
 
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "Port",       null, out strTemp);
+         oECUtils.ReadFromXML(strSysInfo, 0, "Port",       null, out strTemp);
          // Convert.ToInt32 returns 0 for a null string but throws on a non-numeric one; there is
          // no catch here, so the exception goes to the caller.
          iCurrECPortNumber = Convert.ToInt32(strTemp);
 
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "StateCode",  null, out strTemp);
+         oECUtils.ReadFromXML(strSysInfo, 0, "StateCode",  null, out strTemp);
          iCurrStateCode = Convert.ToInt32(strTemp);
 
-         oECUtils.ReadFromXML(strSysInfo, (uint)0, "FreePermStorage",  null, out strTemp);
+         oECUtils.ReadFromXML(strSysInfo, 0, "FreePermStorage",  null, out strTemp);
          iCurrFreePermStorage = Convert.ToInt32(strTemp);
       }
       else 

@@ -43,7 +43,7 @@ class MainClass
             uint       uRet = oEcSearch.SearchSMCs(out iNumECs, out strECList, iSearchWaitTimeSecs);
             // SearchSMCs also returns FAILURE when it found nothing, so a zero count ends here
             // before the arrays are sized.
-            if(uRet != 0) 
+            if(uRet != ECUtils.SUCCESS) 
             {
                MessageBox.Show("ERROR: Search did not find any controllers", 
                                "AppTester", 
@@ -58,26 +58,26 @@ class MainClass
             int[]      aPortNs = new int   [iNumECs];
             int        iSelEC  = 0; 
 
-				string     strECName0, tStr0, tStr2;
+				string     strECName, strInfo, strPort;
             for(int i=0; i<iNumECs; i++)
             {
                // The name read from the search list is the key for both broadcast data reads
                // below.
-               oECUtils.ReadFromXML(strECList, i, "Device",  "name",     out strECName0);  // MSN
+               oECUtils.ReadFromXML(strECList, i, "Device",  "name",     out strECName);  // MSN
                oECUtils.ReadFromXML(strECList, i, "Device",  "localip",  out  aLOIPs[i]);  // SELLEZO's LocalOnlyIP
 
               // Comment the following call to "oEcSearch.ReadStatInfo(...)" if the controller's firmware doesn't support it.
-               oEcSearch.ReadStatInfo(strECName0, out tStr0); //Returns XML string containing runtime information.
-               oEcSearch.DbgWrite(0, tStr0 + "\n"); //Outputs the runtime information XML string to the output file.
+               oEcSearch.ReadStatInfo(strECName, out strInfo); //Returns XML string containing runtime information.
+               oEcSearch.DbgWrite(0, strInfo + "\n"); //Outputs the runtime information XML string to the output file.
 
-					oEcSearch.ReadSysInfo( strECName0, out tStr0);
-               oECUtils.ReadFromXML(tStr0,  0, "IP",    null, out  aIPs[i]);  // SELLEZO's public IP
-               oECUtils.ReadFromXML(tStr0,  0, "Port",  null, out tStr2);    // SELLEZO's port
+					oEcSearch.ReadSysInfo( strECName, out strInfo);
+               oECUtils.ReadFromXML(strInfo,  0, "IP",    null, out  aIPs[i]);  // SELLEZO's public IP
+               oECUtils.ReadFromXML(strInfo,  0, "Port",  null, out strPort);    // SELLEZO's port
                // Convert.ToInt32 throws on a non-numeric port; the outer catch then ends the whole
                // run.
-               aPortNs[i] = Convert.ToInt32(tStr2);
+               aPortNs[i] = Convert.ToInt32(strPort);
 
-               oEcSearch.DbgWrite(0, tStr0 + "\n"); //Outputs the system information XML string to the output file.
+               oEcSearch.DbgWrite(0, strInfo + "\n"); //Outputs the system information XML string to the output file.
             }
 
             // Asks about each controller in turn; if every answer is No, iSelEC stays 0 and the
